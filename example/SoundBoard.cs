@@ -8,7 +8,7 @@ using UnityEngine;
 // feeds it the clicks read from standard input and prints what the board shows and plays.
 public static class SoundBoard
 {
-    private const float FrameLength = 1f / 60f;
+    public const float FrameLength = 1f / 60f;
 
     public static void Main(string[] args)
     {

@@ -7,21 +7,19 @@ using Xunit;
 // and run one at a time.
 public class SoundBoardTests
 {
-    private const float Frame = 1f / 60f;
-
     private readonly GameObject[] buttons = SoundBoard.Build(1920, 1080);
 
     private static void Click(float x)
     {
         Engine.Press(new Vector3(x, 540f, 0f));
-        Engine.RunFrame(Frame);
+        Engine.RunFrame(SoundBoard.FrameLength);
     }
 
     private static void WaitUntil(float seconds)
     {
         while (Time.realtimeSinceStartup < seconds)
         {
-            Engine.RunFrame(Frame);
+            Engine.RunFrame(SoundBoard.FrameLength);
         }
     }
 
@@ -35,11 +33,11 @@ public class SoundBoardTests
     [Fact]
     public void FOVFitterKeepsLandscapeAndWidensPortrait()
     {
-        Engine.RunFrame(Frame);
+        Engine.RunFrame(SoundBoard.FrameLength);
         Assert.Equal(60f, Object.FindObjectOfType<Camera>().fieldOfView);
 
         SoundBoard.Build(1080, 1920);
-        Engine.RunFrame(Frame);
+        Engine.RunFrame(SoundBoard.FrameLength);
         Assert.Equal(60f / 0.5625f, Object.FindObjectOfType<Camera>().fieldOfView, 3);
     }
 
@@ -98,7 +96,7 @@ public class SoundBoardTests
         Click(960f);
         Assert.True(Playing(oneOff));
         Assert.Equal(3f, LightIntensity(oneOff));
-        Engine.RunFrame(Frame);
+        Engine.RunFrame(SoundBoard.FrameLength);
         Assert.InRange(LightIntensity(oneOff), 2.5f, 2.9f);
 
         WaitUntil(0.3f);
@@ -129,7 +127,7 @@ public class SoundBoardTests
         // leaves its time at 0.
         do
         {
-            Engine.RunFrame(Frame);
+            Engine.RunFrame(SoundBoard.FrameLength);
         }
         while (Time.realtimeSinceStartup < 3f && !(Playing(randomizer) && source.time == 0f));
 
