@@ -100,8 +100,8 @@ public class RandomizerButton : MonoBehaviour
     private void Update()
     {
         // A clip that ended on its own is queued again, so a new random clip starts on the next
-        // beat and playback keeps looping.
-        if (_playing && !_audioSource.isPlaying)
+        // beat and playback keeps looping. Only when On: a queued change, stop or start, stays.
+        if (_playing && !_audioSource.isPlaying && state == State.On)
         {
             state = State.QueueOn;
         }

@@ -138,5 +138,19 @@ public class SoundBoardTests
         Click(1240f);
         WaitUntil(Time.realtimeSinceStartup + 3f);
         Assert.False(Playing(randomizer));
+
+        // Started again and clicked after a clip ended on its own, at least 0.1 s before the next
+        // beat: the stop holds, so no clip starts on that beat.
+        Click(1240f);
+        var played = false;
+        while (Time.realtimeSinceStartup < 60f && !(played && !Playing(randomizer) && Time.realtimeSinceStartup % 0.5f < 0.4f))
+        {
+            played |= Playing(randomizer);
+            Engine.RunFrame(SoundBoard.FrameLength);
+        }
+
+        Click(1240f);
+        WaitUntil(Time.realtimeSinceStartup + 0.6f);
+        Assert.False(Playing(randomizer));
     }
 }
